@@ -7,8 +7,9 @@ using System.ComponentModel;
 namespace EEHx
 {
   using System.Windows.Markup;
-  using QuaviTra;
-  using QuaviTra.UI.WPFHelpers;
+  using EplusE;
+  using EplusE.UI.WPFHelpers;
+  using EplusE.UI.MVVM;
 
   /// <summary>
   /// Interaction logic for App.xaml

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
-using QuaviTra.UI.MVVM;
-using QuaviTra.UI.Helpers;
+using EplusE.UI.MVVM;
+using EplusE.UI.Helpers;
 using System.Windows.Threading;
 using System.Windows;
 
 namespace EEHx
 {
-  using QuaviTra.UI.WPFHelpers;
+  using EplusE.UI.WPFHelpers;
   using EEHxComm;
   using EEHx.ViewModels;
 
@@ -55,7 +55,7 @@ namespace EEHx
 
       // the only thing to do here is to
       // initialize value provider for ViewModelLocatorBase
-      // which we have taken from QuaviTra.UI.MVVM.ViewModelLocatorBase
+      // which we have taken from EplusE.UI.MVVM.ViewModelLocatorBase
       StaticLocator.Init();
     }
 
@@ -64,6 +64,7 @@ namespace EEHx
 
     public static void DisplayError(string message, Exception ex)
     {
+      MBoxManager.ShowError(message ?? ex.Message);
     }
 
 

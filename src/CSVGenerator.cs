@@ -5,11 +5,11 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using EEHxComm;
-using QuaviTra;
+using EplusE;
 using EEHx.Properties;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using QuaviTra.UI.Helpers;
+using EplusE.UI.Helpers;
 
 namespace EEHx
 {

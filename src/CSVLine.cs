@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using QuaviTra;
+using EplusE;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using EEHxComm;
-using QuaviTra.UI.Helpers;
+using EplusE.UI.Helpers;
 
 namespace EEHx
 {

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using EEHx.Properties;
-using QuaviTra.UI.Helpers;
+using EplusE.UI.Helpers;
 
 namespace EEHx
 {

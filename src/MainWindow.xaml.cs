@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace EEHx
 {
-  using QuaviTra.UI.MVVM;
+  using EplusE.UI.MVVM;
   using EEHx.ViewModels;
 
   /// <summary>

@@ -84,5 +84,41 @@ namespace EEHx.Properties {
                 this["FirstLineContainsFieldNames"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string Interface {
+            get {
+                return ((string)(this["Interface"]));
+            }
+            set {
+                this["Interface"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int PressureUnitCode {
+            get {
+                return ((int)(this["PressureUnitCode"]));
+            }
+            set {
+                this["PressureUnitCode"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int DewPointUnitCode {
+            get {
+                return ((int)(this["DewPointUnitCode"]));
+            }
+            set {
+                this["DewPointUnitCode"] = value;
+            }
+        }
     }
 }

@@ -10,6 +10,7 @@ using NLog;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
+using StringHelper = EplusE.StringHelper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Diagnostics;
 
 
-using PersistedSettings;
-
 using EplusE;
 using EplusE.UI.MVVM;
 using EplusE.UI.WPFHelpers;

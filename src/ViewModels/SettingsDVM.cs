@@ -3,6 +3,7 @@ using System.Windows;
 
 using EplusE.UI.MVVM;
 using EplusE.UI.WPFControls;
+using EEHxComm;
 
 namespace EEHx.ViewModels
   {
@@ -13,6 +14,7 @@ namespace EEHx.ViewModels
   public class SettingsDVM : DialogVM
     {
     private CSVGenerator _CSVGen = null;
+    private EEHxDevice _Device = null;
     private string _CSVSample = null;
     public string CSVSample
       {
@@ -109,7 +111,7 @@ namespace EEHx.ViewModels
     /// </summary>
     private void _Settings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
       {
-      CSVSample = _CSVGen.GenerateSample();
+      CSVSample = _CSVGen.GenerateSample(_Device);
       }
 
     protected override bool HandleOKCanExecute(object arg)
@@ -127,15 +129,19 @@ namespace EEHx.ViewModels
       DlgResult = true;
       }
 
-    public void InitForDialog(CSVSettings pCSVSettings)
+    /// <summary>
+    /// The preview shows the columns of pDevice; with no device an empty EEHxDevice stands in.
+    /// </summary>
+    public void InitForDialog(CSVSettings pCSVSettings, EEHxDevice pDevice)
       {
+      _Device = pDevice ?? new EEHxDevice();
       // Works on a copy, so cancelling leaves the caller's instance untouched.
       _Settings = CSVSettings.FromOtherInstance(pCSVSettings);
       _Settings.PropertyChanged += _Settings_PropertyChanged;
       _CSVGen.Settings = _Settings;
       // Assigned to the field, bypassing Set, so no change notification is raised for this first
       // sample.
-      _CSVSample = _CSVGen.GenerateSample();
+      _CSVSample = _CSVGen.GenerateSample(_Device);
       }
     }
   }

@@ -1,6 +1,7 @@
 using System.Windows;
 
 using EEHx.Dialogs;
+using EEHxComm;
 
 using EplusE.UI.MVVM;
 using EplusE.UI.WPFHelpers;
@@ -67,13 +68,13 @@ namespace EEHx.ViewModels
       // Null means the user cancelled the folder dialog.
       return null;
       }
-    public CSVSettings ShowSettingsDialog(CSVSettings pSettings)
+    public CSVSettings ShowSettingsDialog(CSVSettings pSettings, EEHxDevice pDevice)
       {
       try
         {
         // A copy is passed in, and InitForDialog copies again, keeping the caller's settings
         // unchanged.
-        SettingsDVM.InitForDialog(CSVSettings.FromOtherInstance(pSettings));
+        SettingsDVM.InitForDialog(CSVSettings.FromOtherInstance(pSettings), pDevice);
         if (new SettingsDialog().ShowDlg(null, false))
           {
           return CSVSettings.FromOtherInstance(SettingsDVM.Settings);
