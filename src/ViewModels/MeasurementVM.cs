@@ -1154,7 +1154,7 @@ namespace EEHx.ViewModels
             // exist yet.
             _SamplingRate = Properties.Settings.Default.SamplingRate;
 
-            _ResetChartCommand = new RelayCommand("Reset view", HandleResetChart, CanResetChart);
+            _ResetChartCommand = new RelayCommand("Reset chart", HandleResetChart, CanResetChart);
             _ResetViewCommand = new RelayCommand("Reset view", HandleResetView, CanResetView);
             _ClearChartDataCommand = new RelayCommand("Clear charts", HandleClearCharts, CanClearCharts);
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using EplusE.UI.MVVM;
 
 namespace EplusE.UI.WPFControls
@@ -58,6 +59,7 @@ namespace EplusE.UI.WPFControls.Dialogs
             Owner = owner;
             ShowInTaskbar = showInTaskbar;
             vm.TheView = this;
+            CommandManager.InvalidateRequerySuggested();
             vm.PropertyChanged += close;
             try
             {

@@ -16,14 +16,12 @@ namespace OxyPlot.Wpf
     /// </summary>
     public class Plot : Control
     {
-        public ObservableCollection<LineSeries> Series { get; private set; }
-        public ObservableCollection<LinearAxis> Axes { get; private set; }
+        public ObservableCollection<LineSeries> Series { get; } = new ObservableCollection<LineSeries>();
+        public ObservableCollection<LinearAxis> Axes { get; } = new ObservableCollection<LinearAxis>();
 
         public Plot()
         {
-            Series = new ObservableCollection<LineSeries>();
             Series.CollectionChanged += AddChildren;
-            Axes = new ObservableCollection<LinearAxis>();
             Axes.CollectionChanged += AddChildren;
         }
 
