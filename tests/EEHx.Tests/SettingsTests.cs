@@ -77,6 +77,8 @@ namespace EEHx.Tests
         [Fact]
         public void StoredSettingsAreReadBack()
         {
+            // Values saved by an earlier run would hide a value that is not stored.
+            EEHx.Properties.Settings.Default.Reset();
             CSVSettings settings = new CSVSettings() { FieldSeparator = "|", DecimalSeparator = ",", DateFormatString = "dd.MM.yy", FirstLineContainsFieldNames = false };
 
             settings.StoreInfo();
