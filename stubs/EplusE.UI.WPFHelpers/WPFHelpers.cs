@@ -59,11 +59,7 @@ namespace EplusE.UI.WPFHelpers
         {
             bool createdNew;
             _Mutex = new Mutex(true, "Local\\" + name, out createdNew);
-            if (!createdNew)
-            {
-                app.Shutdown();
-                Environment.Exit(0);
-            }
+            if (!createdNew) Environment.Exit(0);
         }
     }
 
