@@ -531,15 +531,17 @@ namespace EEHx.ViewModels
         }
 
         public bool IsEEHxInterface { get { return (_SelectedInterfaceIdx == 0); } }
-        public bool IsUARTInterface { get { return (_SelectedInterfaceIdx >= 1); } }
+        // The EEH310 is read over the EEHx path, so its resolutions are read and written. "EE240"
+        // counts here so the resolution calls leave the EEHx interface closed.
+        public bool IsUARTInterface { get { return (_SelectedInterfaceIdx >= 1 && !IsEEH310Interface); } }
 
-        public  bool IsEEH310Interface { get { return (_SelectedInterfaceIdx == 100); } }
+        public  bool IsEEH310Interface { get { return (_InterfaceList[_SelectedInterfaceIdx] == "EEH310"); } }
 
-        public bool IsEE240Interface { get { return (_SelectedInterfaceIdx == 200); } }
+        public bool IsEE240Interface { get { return (_InterfaceList[_SelectedInterfaceIdx] == "EE240"); } }
         /// <summary>
-        /// "EEHx" is always entry 0 and the COM ports follow in numeric order. Index 0 selects the
-        /// EEHx path and any higher index a serial port. The sort expects names of the form
-        /// "COM&lt;n&gt;"; any other name makes Convert.ToInt32 throw.
+        /// "EEHx" is always entry 0, the COM ports follow in numeric order, then "EEH310" and
+        /// "EE240". Index 0 selects the EEHx path and a COM port a serial port. The sort expects
+        /// names of the form "COM&lt;n&gt;"; any other name makes Convert.ToInt32 throw.
         /// </summary>
         private void UpdateInterfaceList()
         {
@@ -557,6 +559,8 @@ namespace EEHx.ViewModels
                     }
                 }
             }
+            interfaceList.Add("EEH310");
+            interfaceList.Add("EE240");
 
             InterfaceList = interfaceList;
 

@@ -1,6 +1,7 @@
 // Stand-in for the EEHxComm device library. It talks to no hardware and no network: it simulates
-// one sensor and, at any IP address, one EE240 base station. The environment variables named in
-// the README set the sensor's type, the interface it sits on and its base readings.
+// one sensor and, at one IP address, one EE240 base station. The environment variables named in
+// the README set the sensor's type, the interface it sits on, its base readings and the station's
+// address.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -88,6 +89,7 @@ namespace EEHxComm
 
         private readonly EEHxType _SimType = ReadEnv("EEHX_SIM_TYPE", EEHxType.EE895);
         private readonly string _SimInterface = Environment.GetEnvironmentVariable("EEHX_SIM_INTERFACE") ?? "EEHx";
+        private readonly string _SimIP = Environment.GetEnvironmentVariable("EEHX_SIM_IP") ?? "http://127.0.0.1/";
         private readonly double _SimTempC = ReadEnv("EEHX_SIM_TEMP", 22.5);
         private readonly double _SimRH = ReadEnv("EEHX_SIM_RH", 45.0);
         private readonly double _SimCO2 = ReadEnv("EEHX_SIM_CO2", 600.0);
@@ -162,11 +164,13 @@ namespace EEHxComm
         }
 
         /// <summary>
-        /// The simulated sensor when it sits on the open interface, else null.
+        /// The simulated sensor when it sits on the open interface, else null: an EE895 on its
+        /// configured interface, an EEH310 on "EEHx". A base station is found only by Scan(ip).
         /// </summary>
         public EEHxDevice Scan()
         {
-            if (_SimType == EEHxType.None || _OpenInterface != _SimInterface) return null;
+            bool found = _SimType == EEHxType.EE895 ? _OpenInterface == _SimInterface : _SimType == EEHxType.EEH310 && _OpenInterface == "EEHx";
+            if (!found) return null;
 
             return new EEHxDevice()
             {
@@ -179,10 +183,12 @@ namespace EEHxComm
         }
 
         /// <summary>
-        /// The simulated base station, at any address.
+        /// The simulated base station at its address; null at any other.
         /// </summary>
         public EEHxDevice Scan(string ip)
         {
+            if (ip != _SimIP) return null;
+
             return new EEHxDevice()
             {
                 Type = EEHxType.EE240,
