@@ -1012,25 +1012,25 @@ namespace EEHx.ViewModels
         public void TerminateMeasurement()
         {
             // Taking the lock waits for a running tick to finish before the port is closed
-            // underneath it.
+            // underneath it, and a tick waiting for the lock then finds no port.
             lock (_timer)
             {
                 _timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
-            }
 
-            //check if _comm is already initialized
-            if (_comm == null)
-                return;
+                //check if _comm is already initialized
+                if (_comm == null)
+                    return;
 
-            try
-            {
-                _comm.Close();
-                _comm.Dispose();
+                try
+                {
+                    _comm.Close();
+                    _comm.Dispose();
+                }
+                catch { }
+                _comm = null;
+                // Cleared after the timer is stopped; a later InitMeasurement sets it again.
+                this._ChartLoggingStarted = DateTime.MinValue;
             }
-            catch { }
-            _comm = null;
-            // Cleared after the timer is stopped; a later InitMeasurement sets it again.
-            this._ChartLoggingStarted = DateTime.MinValue;
         }
 
         /// <summary>
@@ -1059,7 +1059,8 @@ namespace EEHx.ViewModels
                         EplusE.UI.WPFHelpers.BaseApp.CheckBeginInvokeOnUI(() =>
                         {
                             HumidityMeasVals.Clear();
-                            TemperatureMeasVals.Clear();
+                            _TemperatureMeasValsCelsius.Clear();
+                            _TemperatureMeasValsFarenheit.Clear();
                         });
                     }
 

@@ -110,8 +110,8 @@ namespace EEHx.ViewModels
 
         private bool _VisualizeTransmitterData = true;
         /// <summary>
-        /// Switching the transmitter plots rebuilds the whole EE240 plot set, but only once
-        /// transmitter and probe data exist.
+        /// Switching the transmitter plots rebuilds the whole EE240 plot set, but only while an
+        /// EE240 base station is connected.
         /// </summary>
         public bool VisualizeTransmitterData
         {
@@ -119,7 +119,7 @@ namespace EEHx.ViewModels
             set
             {
                 Set(ref _VisualizeTransmitterData, value);
-                if (transmitters != null && probes != null)
+                if (_comm != null && EEHxDevice != null && EEHxDevice.Type == EEHxType.EE240)
                 {
                     ClearPlotModels();
                     baseStation = this._comm.GetBaseStation(EEHxDevice.IP_Address);
@@ -804,7 +804,7 @@ namespace EEHx.ViewModels
             {
                 // Setting period 15 is how a changed resolution reaches the device, through
                 // SetADResolution in the period setter.
-                if (Set(ref _EEH310ResolutionT, value, nameof(_EEH310ResolutionT)))
+                if (Set(ref _EEH310ResolutionT, value, nameof(EEH310ResolutionT)))
                 {
                     EEH310MeasurementPeriode = 15;
                 }
@@ -817,7 +817,7 @@ namespace EEHx.ViewModels
             get { return _EEH310ResolutionH; }
             set
             {
-                if (Set(ref _EEH310ResolutionH, value, nameof(_EEH310ResolutionH)))
+                if (Set(ref _EEH310ResolutionH, value, nameof(EEH310ResolutionH)))
                 {
                     EEH310MeasurementPeriode = 15;
                 }
@@ -2009,35 +2009,36 @@ namespace EEHx.ViewModels
 
         }
         /// <summary>
-        /// The timer is stopped under its lock, so a tick in progress finishes before the port is
-        /// closed. Errors from closing are ignored so shutdown always completes.
+        /// The timer is stopped and the port closed under its lock, so a tick in progress finishes
+        /// first and a tick waiting for the lock finds no port. Errors from closing are ignored so
+        /// shutdown always completes.
         /// </summary>
         public void TerminateMeasurement()
         {
             lock (_timer)
             {
                 _timer.Change(Timeout.Infinite, Timeout.Infinite);
-            }
 
-            if (this.EEHxDevice != null)
-            {
-                this.EEHxDevice = null;
-            }
+                if (this.EEHxDevice != null)
+                {
+                    this.EEHxDevice = null;
+                }
 
-            if (this._comm == null) return;
+                if (this._comm == null) return;
 
-            try
-            {
-                this._comm.Close();
-                this._comm.Dispose();
-            }
-            catch
-            {
-            }
+                try
+                {
+                    this._comm.Close();
+                    this._comm.Dispose();
+                }
+                catch
+                {
+                }
 
-            this._comm = null;
-            // MinValue marks "not measuring". The next InitMeasurement sets a new chart origin.
-            _ChartLoggingStarted = DateTime.MinValue;
+                this._comm = null;
+                // MinValue marks "not measuring". The next InitMeasurement sets a new chart origin.
+                _ChartLoggingStarted = DateTime.MinValue;
+            }
         }
 
         /// <summary>
@@ -2175,11 +2176,16 @@ namespace EEHx.ViewModels
                         BaseApp.CheckBeginInvokeOnUI(new Action(() =>
                         {
                             HumidityMeasVals.Clear();
-                            TemperatureMeasVals.Clear();
+                            _TemperatureMeasValsCelsius.Clear();
+                            _TemperatureMeasValsFahrenheit.Clear();
+                            _TemperatureMeasValsKelvin.Clear();
                             CO2MeasValsMean.Clear();
                             CO2MeasValsRaw.Clear();
-                            PressureMeasVals.Clear();
-                            DewpointMeasVals.Clear();
+                            _PressureMeasValsMbar.Clear();
+                            _PressureMeasValsPsi.Clear();
+                            _DewPointMeasValsCelsius.Clear();
+                            _DewPointMeasValsFahrenheit.Clear();
+                            _DewPointMeasValsKelvin.Clear();
 
                             _SensorSamplingRate = sensorSamplingRate;
                             NotifyPropertyChanged(nameof(SensorSamplingRate));
@@ -2249,7 +2255,7 @@ namespace EEHx.ViewModels
                                 CO2Ppm, CO2PpmRaw, dewPointC, dewPointF, dewPointK);
                             // Only a live device's values are logged. A failed write is shown
                             // through LastLogError instead of stopping logging.
-                            if (_IsLoggingActive && _EEHxDevice.IsAlive)
+                            if (_IsLoggingActive && _EEHxDevice != null && _EEHxDevice.IsAlive)
                             {
                                 LastLogError = TryToWriteLogEntry(CreateCSVLine());
                             }
@@ -2610,8 +2616,11 @@ namespace EEHx.ViewModels
                 HumidityMeasVals.Clear();
                 CO2MeasValsMean.Clear();
                 CO2MeasValsRaw.Clear();
-                PressureMeasVals.Clear();
-                DewpointMeasVals.Clear();
+                _PressureMeasValsMbar.Clear();
+                _PressureMeasValsPsi.Clear();
+                _DewPointMeasValsCelsius.Clear();
+                _DewPointMeasValsFahrenheit.Clear();
+                _DewPointMeasValsKelvin.Clear();
 
                 if (this.ListofPlots != null)
                 {
