@@ -2492,12 +2492,12 @@ namespace EEHx.ViewModels
                     if (HumidityMeasVals.Count >= 200) HumidityMeasVals.RemoveAt(0);
                     HumidityMeasVals.Add(new ChartMeasVal() { RelativeSeconds = pRelativeSeconds, Value = pRelativeHumidity });
 
-                    double humidity = HumidityMeasVals.Select(a => a.Value).Max();
-                    double humidity2 = HumidityMeasVals.Select(a => a.Value).Min();
+                    double humidityMax = HumidityMeasVals.Select(a => a.Value).Max();
+                    double humidityMin = HumidityMeasVals.Select(a => a.Value).Min();
                     // The axis spans the buffered minimum and maximum plus the offset, rounded.
                     // For example, values from 42.3 to 47.8 with offset 5 give 37..53.
-                    HumidityMax = (int)Math.Round((humidity + _HumidityOffset), 0);
-                    HumidityMin = (int)Math.Round((humidity2 - _HumidityOffset), 0);
+                    HumidityMax = (int)Math.Round((humidityMax + _HumidityOffset), 0);
+                    HumidityMin = (int)Math.Round((humidityMin - _HumidityOffset), 0);
                 }
 
                 // All three temperature units are filled on every sample, so switching units shows
@@ -2723,19 +2723,15 @@ namespace EEHx.ViewModels
 
         #region Local helper methods
 
-        /// <summary>
-        /// The local named TempMin holds the largest value and TempMax the smallest, so the axis
-        /// still runs from minimum minus offset to maximum plus offset.
-        /// </summary>
         private void SetTempMinMax()
         {
             // With no points the previous axis range is kept.
             if (_TemperatureMeasVals.Count == 0) return;
 
-            double TempMin = _TemperatureMeasVals.Select(a => a.Value).Max();
-            double TempMax = _TemperatureMeasVals.Select(a => a.Value).Min();
-            this.TempMax = (int)Math.Round((TempMin + _TempOffset), 0);
-            this.TempMin = (int)Math.Round((TempMax - _TempOffset), 0);
+            double TempMax = _TemperatureMeasVals.Select(a => a.Value).Max();
+            double TempMin = _TemperatureMeasVals.Select(a => a.Value).Min();
+            this.TempMax = (int)Math.Round((TempMax + _TempOffset), 0);
+            this.TempMin = (int)Math.Round((TempMin - _TempOffset), 0);
         }
 
         private void SetDewPointMinMax()
