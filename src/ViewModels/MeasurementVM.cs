@@ -971,13 +971,13 @@ namespace EEHx.ViewModels
                 {
                     lock (_timer)
                     {
-                        double SensorSamplingRate;
-                        if (value >= 0 && value < 3) SensorSamplingRate = 2;
-                        else if (value >= 3 && value < 6) SensorSamplingRate = 1;
-                        else if (value >= 6 && value < 9) SensorSamplingRate = 0.5;
-                        else if (value >= 9 && value < 12) SensorSamplingRate = 0.25;
-                        else if (value >= 12 && value < 15) SensorSamplingRate = 0.1;
-                        else SensorSamplingRate = this.SensorSamplingRateEEH310;
+                        double measuringInterval;
+                        if (value >= 0 && value < 3) measuringInterval = 2;
+                        else if (value >= 3 && value < 6) measuringInterval = 1;
+                        else if (value >= 6 && value < 9) measuringInterval = 0.5;
+                        else if (value >= 9 && value < 12) measuringInterval = 0.25;
+                        else if (value >= 12 && value < 15) measuringInterval = 0.1;
+                        else measuringInterval = this.SensorSamplingRateEEH310;
 
                         if (value % 3 == 0)
                         {
@@ -1005,7 +1005,7 @@ namespace EEHx.ViewModels
                         if (_comm.EEH310StartPeriodicMeasurement(EEHxDevice, value))
                         {
                             Set(ref _EEH310MeasurementPeriode, value);
-                            Set(ref _SensorSamplingRateEEH310, SensorSamplingRate, nameof(SensorSamplingRateEEH310));
+                            Set(ref _SensorSamplingRateEEH310, measuringInterval, nameof(SensorSamplingRateEEH310));
                             _IsSingleShotMeasurement = false;
                         }
                     }
@@ -1632,22 +1632,22 @@ namespace EEHx.ViewModels
                     }
                 }
 
-                string sameline = "";
+                string content = "";
 
                 if (includeFirstLine)
                 {
-                    sameline = _Generator.CreateFileStart(transmitters, probes);
+                    content = _Generator.CreateFileStart(transmitters, probes);
                 }
 
-                sameline += _Generator.CreateFileLine(transmitters, probes);
+                content += _Generator.CreateFileLine(transmitters, probes);
 
-                if (String.IsNullOrEmpty(sameline)) return "";
+                if (String.IsNullOrEmpty(content)) return "";
 
                 using (FileStream stream = new FileStream(_CSVPath, FileMode.Append, FileAccess.Write))
                 {
                     using (StreamWriter writer = new StreamWriter(stream))
                     {
-                        writer.Write(sameline);
+                        writer.Write(content);
 
                         _LastLogTime = DateTime.Now;
                     }
@@ -1968,9 +1968,9 @@ namespace EEHx.ViewModels
                     {
                         foreach (var probe in probes.probes.Where(t => t.Key == probeSerNr))        // Looping through every probe in the probeStore and founding the one that is assigned to the transmitter
                         {
-                            foreach (var measva in probe.Value.MeasVals)                    // Looping through every measurement on the assigned probe
+                            foreach (var measVal in probe.Value.MeasVals)                    // Looping through every measurement on the assigned probe
                             {
-                                this.ListofPlots.Where(t => t.Title == ((MeasurandCodes)measva.Key.ToInt()).ToString()).First().Series.Add(
+                                this.ListofPlots.Where(t => t.Title == ((MeasurandCodes)measVal.Key.ToInt()).ToString()).First().Series.Add(
                                 new LineSeries
                                 {
                                     Title = transmitter.Value.name + "-" + transmitter.Key + "-" + probe.Key,
@@ -2228,7 +2228,7 @@ namespace EEHx.ViewModels
                                 this.HeaterButtonEnabled = true;
                             }
                             double CO2Ppm = _comm.GetCO2(_EEHxDevice, out CO2PpmRaw);
-                            double pressurePA = _comm.GetPressureMbar(_EEHxDevice, out double pressurePSI);
+                            double pressureMbar = _comm.GetPressureMbar(_EEHxDevice, out double pressurePSI);
                             double dewPointC = _comm.GetDewPoint(_EEHxDevice, out double dewPointF, out double dewPointK);
 
                             // A read that left the device not alive closes the port and drops the
@@ -2251,7 +2251,7 @@ namespace EEHx.ViewModels
                                 CurSampleNum = 1;
                             }
 
-                            _LastReadEntry = new ReadEntry(_CurSampleNum, cur, humidityPct, tempC, tempF, tempK, pressurePA, pressurePSI,
+                            _LastReadEntry = new ReadEntry(_CurSampleNum, cur, humidityPct, tempC, tempF, tempK, pressureMbar, pressurePSI,
                                 CO2Ppm, CO2PpmRaw, dewPointC, dewPointF, dewPointK);
                             // Only a live device's values are logged. A failed write is shown
                             // through LastLogError instead of stopping logging.
@@ -2304,7 +2304,7 @@ namespace EEHx.ViewModels
                             }
                             else
                             {
-                                PressureValueAndUnit = pressurePA.ToString(_PressureValueFormat);
+                                PressureValueAndUnit = pressureMbar.ToString(_PressureValueFormat);
                             }
 
                             // Chart collections are bound to the view, so points are added on the
@@ -2317,7 +2317,7 @@ namespace EEHx.ViewModels
                                     tempC, tempF, tempK,
                                     humidityPct,
                                     CO2Ppm, CO2PpmRaw,
-                                    pressurePA, pressurePSI,
+                                    pressureMbar, pressurePSI,
                                     dewPointC, dewPointF, dewPointK
                                 );
                             }));
@@ -2435,11 +2435,11 @@ namespace EEHx.ViewModels
                             {
                                 foreach (var probe in probes.probes.Where(t => t.Key == probeSerNr))
                                 {
-                                    foreach (var measva in probe.Value.MeasVals)
+                                    foreach (var measVal in probe.Value.MeasVals)
                                     {
                                         try
                                         {
-                                            ((LineSeries)this.ListofPlots.FirstOrDefault(t => t.Title == ((MeasurandCodes)measva.Key.ToInt()).ToString()).Series.Where(t => t.Title == transmitter.Value.name + "-" + transmitter.Key + "-" + probe.Key).FirstOrDefault()).Points.Add(new DataPoint(relativeSeconds, measva.Value.Value));
+                                            ((LineSeries)this.ListofPlots.FirstOrDefault(t => t.Title == ((MeasurandCodes)measVal.Key.ToInt()).ToString()).Series.Where(t => t.Title == transmitter.Value.name + "-" + transmitter.Key + "-" + probe.Key).FirstOrDefault()).Points.Add(new DataPoint(relativeSeconds, measVal.Value.Value));
                                         }
                                         catch (Exception ex)
                                         {
