@@ -1614,7 +1614,6 @@ namespace EEHx.ViewModels
         {
             try
             {
-                string ex = "";
                 bool includeFirstLine = false;
                 if (_Settings.FirstLineContainsFieldNames)
                 {
@@ -1653,7 +1652,7 @@ namespace EEHx.ViewModels
                     }
                 }
 
-                return ex;
+                return "";
             }
             catch (Exception ex)
             {
@@ -2427,7 +2426,7 @@ namespace EEHx.ViewModels
                         {
                             if (VisualizeTransmitterData)
                             {
-                                ((LineSeries)this.ListofPlots.FirstOrDefault(t => t.Title == "RSSI-Pct").Series.Where(t => t.Title == transmitter.Value.name + "-" + transmitter.Key).FirstOrDefault()).Points.Add(new DataPoint(relativeSeconds, (double)transmitter.Value.rssiPct));
+                                ((LineSeries)this.ListofPlots.FirstOrDefault(t => t.Title == "RSSI-Pct").Series.Where(t => t.Title == transmitter.Value.name + "-" + transmitter.Key).FirstOrDefault()).Points.Add(new DataPoint(relativeSeconds, transmitter.Value.rssiPct));
                                 ((LineSeries)this.ListofPlots.FirstOrDefault(t => t.Title == "BatterVolt").Series.Where(t => t.Title == transmitter.Value.name + "-" + transmitter.Key).FirstOrDefault()).Points.Add(new DataPoint(relativeSeconds, transmitter.Value.voltBattery));
                             }
 
