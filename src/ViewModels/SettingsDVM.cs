@@ -70,7 +70,7 @@ namespace EEHx.ViewModels
       _SetSemicolonCommand = new RelayCommand("Semicolon (;)", HandleSetSemicolon);
       _SetDecimalLocalCommand = new RelayCommand("Local format", HandleSetDecimalLocal);
       _SetDecimalENCommand = new RelayCommand("English format", HandleSetDecimalEN);
-      _SetDateLocalCommand = new RelayCommand("Local format", HandleSetDatelLocal);
+      _SetDateLocalCommand = new RelayCommand("Local format", HandleSetDateLocal);
       _SetDateENCommand = new RelayCommand("English format", HandleSetDateEN);
 
       // The generator starts without settings; InitForDialog must run before any command or
@@ -96,7 +96,7 @@ namespace EEHx.ViewModels
       {
       _Settings.DecimalSeparator = CSVSettings.ENDecimalSeparator;
       }
-    private void HandleSetDatelLocal(object obj)
+    private void HandleSetDateLocal(object obj)
       {
       _Settings.DateFormatString = CSVSettings.LocalDateFormatString;
       }
